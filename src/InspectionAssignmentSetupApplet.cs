@@ -1,12 +1,9 @@
 using System;
 using System.Collections;
 
-using Welririx.Constants;
 using Welririx.Conversion;
 using Welririx.Core;
 using Welririx.Core.Business;
-using Welririx.Core.Resource;
-using Welririx.Core.Validation;
 using Welririx.Datastore;
 using Welririx.Server;
 using Welririx.Security.Validation;
@@ -14,10 +11,7 @@ using Welririx.UI;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;
-using Welririx.UI.Web.Validation;
-using Welririx.UI.Web.Reporting;
 using Welririx.Collections;
-using Welririx.Search;
 using Welririx.CDR.Building;
 
 namespace Welririx.CDR.Building

@@ -1,0 +1,3 @@
+<%@ Control Language="C#" %>
+<%-- Shown in uccTypes while no assignment group is selected. --%>
+<div></div>
