@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 
 using Welririx.Core;
 using Welririx.Core.Business;
@@ -45,14 +44,16 @@ namespace Welririx.CDR.Building
 		/// </summary>
 		public Result LoadByKey()
 		{
-			List<object[]> rows = Database.Query(m_SELECT + "WHERE ApplicationTypeKey = @p0", ApplicationTypeKey);
-			if (rows.Count == 0)
-			{
-				return Result.NoDataFound;
-			}
-			Code = Convert.ToString(rows[0][1]);
-			Description = Convert.ToString(rows[0][2]);
-			return Result.Success;
+			return BusinessObject.Load(Database.Query(m_SELECT + "WHERE ApplicationTypeKey = @p0", ApplicationTypeKey),
+				row => Read(row));
+		}
+
+		internal ApplicationType Read(object[] row)
+		{
+			ApplicationTypeKey = Convert.ToInt32(row[0]);
+			Code = Convert.ToString(row[1]);
+			Description = Convert.ToString(row[2]);
+			return this;
 		}
 	}
 
@@ -66,12 +67,7 @@ namespace Welririx.CDR.Building
 		public Result Load()
 		{
 			return Fill(Database.Query(ApplicationType.m_SELECT + "WHERE @p0 = 0 OR ApplicationTypeCategory = @p0 " +
-				"ORDER BY ApplicationType", ApplicationTypeCategory), row => new ApplicationType
-			{
-				ApplicationTypeKey = Convert.ToInt32(row[0]),
-				Code = Convert.ToString(row[1]),
-				Description = Convert.ToString(row[2])
-			});
+				"ORDER BY ApplicationType", ApplicationTypeCategory), row => new ApplicationType().Read(row));
 		}
 	}
 }

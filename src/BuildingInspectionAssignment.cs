@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 
 using Welririx.Core;
 using Welririx.Core.Business;
@@ -66,13 +65,8 @@ namespace Welririx.CDR.Building
 		/// </summary>
 		public Result LoadByKey()
 		{
-			List<object[]> rows = Database.Query(m_SELECT + "WHERE a.AssignmentKey = @p0", AssignmentKey);
-			if (rows.Count == 0)
-			{
-				return Result.NoDataFound;
-			}
-			Read(rows[0]);
-			return Result.Success;
+			return BusinessObject.Load(Database.Query(m_SELECT + "WHERE a.AssignmentKey = @p0", AssignmentKey),
+				row => Read(row));
 		}
 
 		/// <summary>

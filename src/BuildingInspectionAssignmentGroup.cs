@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Globalization;
 
 using Welririx.Core;
@@ -47,13 +46,8 @@ namespace Welririx.CDR.Building
 		/// </summary>
 		public Result Load()
 		{
-			List<object[]> rows = Database.Query(m_SELECT + "WHERE AssignmentGroup = @p0", AssignmentGroup);
-			if (rows.Count == 0)
-			{
-				return Result.NoDataFound;
-			}
-			Read(rows[0]);
-			return Result.Success;
+			return BusinessObject.Load(Database.Query(m_SELECT + "WHERE AssignmentGroup = @p0", AssignmentGroup),
+				row => Read(row));
 		}
 
 		public Result LoadByID()

@@ -55,6 +55,22 @@ namespace Welririx.Core.Business
 {
 	using Welririx.Core;
 
+	public static class BusinessObject
+	{
+		/// <summary>
+		/// Reads the first row into a component; NoDataFound when there are no rows.
+		/// </summary>
+		public static Result Load(List<object[]> rows, Action<object[]> read)
+		{
+			if (rows.Count == 0)
+			{
+				return Result.NoDataFound;
+			}
+			read(rows[0]);
+			return Result.Success;
+		}
+	}
+
 	/// <summary>
 	/// Base of the component collections: the items, their count and enumeration.
 	/// </summary>

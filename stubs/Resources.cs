@@ -1,8 +1,8 @@
 // Stand-in for the Welririx Resources module: the employee, over the Employee table, and the popup that
 // lists the inspectors and returns the chosen one's EmployeeID to its parent.
 using System;
-using System.Collections.Generic;
 using Welririx.Core;
+using Welririx.Core.Business;
 using Welririx.Datastore;
 using Welririx.UI.Web;
 
@@ -18,13 +18,8 @@ namespace Welririx.Resources
 		/// </summary>
 		public Result LoadByID()
 		{
-			List<object[]> rows = Database.Query("SELECT IsInspector FROM Employee WHERE EmployeeID = @p0", EmployeeID);
-			if (rows.Count == 0)
-			{
-				return Result.NoDataFound;
-			}
-			IsInspector = Convert.ToInt32(rows[0][0]) != 0;
-			return Result.Success;
+			return BusinessObject.Load(Database.Query("SELECT IsInspector FROM Employee WHERE EmployeeID = @p0", EmployeeID),
+				row => IsInspector = Convert.ToInt32(row[0]) != 0);
 		}
 	}
 
