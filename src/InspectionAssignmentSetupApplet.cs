@@ -1316,27 +1316,25 @@ namespace Welririx.CDR.Building
 							
     							    int nIndexForEnd;
     							    int nLastIndex;
-    							    string sApp;
-    							    string sInsp;
+    							    string sInspTypeKey;
+    							    string sAppTypeKey;
     							
     							    // The parent id is "REVW_<inspection type key>_<application
-    							    // type key>". Despite their names, sApp takes the inspection
-    							    // type key and sInsp takes the application type key. For
-    							    // "REVW_12_7", sApp is "12" and sInsp is "7", which gives
-    							    // "AGRP_<group>_12_7". That order is what DisplayNodeGrid and
-    							    // OnGetAssignments parse.
+    							    // type key>". For "REVW_12_7", sInspTypeKey is "12" and
+    							    // sAppTypeKey is "7", which gives "AGRP_<group>_12_7". That
+    							    // order is what DisplayNodeGrid and OnGetAssignments parse.
     							    nIndexForEnd = sInspectionTypeNodeId.IndexOf("_");
     							    nLastIndex = sInspectionTypeNodeId.LastIndexOf("_");
 							
-    						        sApp = sInspectionTypeNodeId.Substring(5, nLastIndex - nIndexForEnd - 1);
-    							    sInsp = sInspectionTypeNodeId.Substring(nLastIndex + 1);; 
+    						        sInspTypeKey = sInspectionTypeNodeId.Substring(5, nLastIndex - nIndexForEnd - 1);
+    							    sAppTypeKey = sInspectionTypeNodeId.Substring(nLastIndex + 1); 
     							
-    							    string sParentId;
-    							    sParentId = "AGRP_" + sChildCode +"_"+ sApp +"_"+ sInsp;
+    							    string sChildId;
+    							    sChildId = "AGRP_" + sChildCode +"_"+ sInspTypeKey +"_"+ sAppTypeKey;
 							
     							    TreeNodeWeb tvn;
 							
-    							    tvn = new TreeNodeWeb(sParentId, sChildCode);
+    							    tvn = new TreeNodeWeb(sChildId, sChildCode);
     							    tvn.IconUrl = m_AssignmentGroupImageFile;
 							
     							    if (CurrentUser.HasAccess(3701) && 
@@ -1355,7 +1353,7 @@ namespace Welririx.CDR.Building
     							    // Group nodes are leaves, so each one is marked as having no
     							    // children right after it is added.
     							    Page.AddCommand(new CmdNoMoreTreeNodes(m_APPTYPE_TREE_ID, 
-    								    sParentId));
+    								    sChildId));
 						        }
 						    }
 						}
