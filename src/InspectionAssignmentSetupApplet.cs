@@ -541,7 +541,7 @@ namespace Welririx.CDR.Building
 			{
                                 
 				int nKey = 0;
-				string nInspector = "";
+				string sInspector = "";
 				string sAssignmentArea = "";
 				bool bContinue = false;                
                 
@@ -574,7 +574,7 @@ namespace Welririx.CDR.Building
                                             nKey = Converter.CastToInt(cell.Value.ToString());
                                             break;
                                         case "Inspector":
-                                            nInspector = cell.Value.ToString();
+                                            sInspector = cell.Value.ToString();
                                             break;
                                         case "Assignment Area":
                                             sAssignmentArea = cell.Value.ToString();
@@ -603,7 +603,7 @@ namespace Welririx.CDR.Building
                                             nKey = Converter.CastToInt(cell.Value.ToString());
                                             break;
                                         case "Inspector":
-                                            nInspector = cell.Value.ToString();
+                                            sInspector = cell.Value.ToString();
                                             break;
                                         case "Assignment Area":
                                             sAssignmentArea = cell.Value.ToString();
@@ -626,7 +626,7 @@ namespace Welririx.CDR.Building
                                 assign.BuildingType.ApplicationTypeKey = nAppTypeKey;
                                 assign.InspectionType.InspectionTypeKey = nInspTypeKey;
                                 assign.AssignmentGroup.AssignmentGroup = group;
-                                assign.Inspector.EmployeeID = nInspector;
+                                assign.Inspector.EmployeeID = sInspector;
 								
                                 // The employee ID has to match an employee who is an inspector.
                                 // Otherwise a validation message goes on the inspector column and
