@@ -1294,7 +1294,7 @@ namespace Welririx.CDR.Building
 					result = col.Load();
 					if (result.IsSuccess && !result.IsNoDataFound)
 					{
-                        DateTime minimum = new DateTime(1,1,1);
+                        DateTime minimum = DateTime.MinValue;
                         DateTime now = DateTime.Now;
 					    foreach (IBuildingInspectionAssignmentGroup objAG in col)
 						{
