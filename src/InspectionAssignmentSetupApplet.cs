@@ -821,13 +821,9 @@ namespace Welririx.CDR.Building
         /// <returns>Result of operation as a CDR Core result type.</returns>
         public Result GetAssignedInspectorsClosed(params object[] val)
         {        
-            Result result = Result.Success;
-            
             // Closing the child applet reloads the grid from the saved state. Off a group node,
             // the grid is swapped for the blank view.
-            result = DisplayNodeGrid();
-            
-            return result;
+            return DisplayNodeGrid();
         }
         
         
@@ -1256,9 +1252,8 @@ namespace Welririx.CDR.Building
                                 CurrentUser.HasAccess(3703))
 							{
 								// Activate Context Menu
-								MenuCommand cmdMenuContext = null;
 								// Add Context Menus
-								cmdMenuContext = new MenuCommand("Get Assignments", "OnInspTypeGetAssignments");
+								MenuCommand cmdMenuContext = new MenuCommand("Get Assignments", "OnInspTypeGetAssignments");
 								tvn.ContextMenu.Add(cmdMenuContext);
 							}
                             
@@ -1341,9 +1336,8 @@ namespace Welririx.CDR.Building
                                         CurrentUser.HasAccess(3703))
     							    {
     								    // Activate Context Menu
-    								    MenuCommand cmdMenuContext = null;
     								    // Add Context Menus
-    								    cmdMenuContext = new MenuCommand("Get Assignments", "OnGetAssignments");
+    								    MenuCommand cmdMenuContext = new MenuCommand("Get Assignments", "OnGetAssignments");
     								    tvn.ContextMenu.Add(cmdMenuContext);
     							    }
 
